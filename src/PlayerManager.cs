@@ -56,6 +56,12 @@ public class PlayerManager : MonoBehaviour
     //will be used as soon as a new Player prefab gets instantiated via the join action map/keyboard input
     private void OnPlayerJoined(PlayerInput playerInput)
     {
+        if (!UIManager.Instance.letPlayersJoin)
+        {
+            Destroy(playerInput.gameObject);
+            return;
+        }
+
         playerStati[playerInput.playerIndex] = PlayerStatus.isJoining;
 
         StartCoroutine(MarkPlayerAsIdle(playerInput.playerIndex));

@@ -1,0 +1,6 @@
+public enum PlayerStatus
+{
+    isJoining,
+    isIdle,
+    isLeaving
+}
