@@ -28,7 +28,7 @@ namespace UnityEngine.VFX
     public class VisualEffect : Behaviour
     {
         public float lifetime = 1f;
-        private readonly Dictionary<string, float> floats = new Dictionary<string, float> { { "SpawnRate", 0f } };
+        [SerializeField] private Dictionary<string, float> floats = new Dictionary<string, float> { { "SpawnRate", 0f } };
         private double lastEmission = double.NegativeInfinity;
         private bool playing;
 

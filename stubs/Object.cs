@@ -36,6 +36,9 @@ namespace UnityEngine
 
         public static void Destroy(Object obj, float t = 0f) => EngineLoop.Destroy(obj, t);
 
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            EngineLoop.Objects.Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).ToArray();
+
         public static T Instantiate<T>(T original) where T : Object => Copy(original, null, false, Vector3.zero, Quaternion.identity);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
@@ -141,6 +144,16 @@ namespace UnityEngine
                 result = copy;
                 return true;
             }
+            if (value is IDictionary dictionary)
+            {
+                IDictionary copy = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry entry in dictionary)
+                {
+                    copy[entry.Key] = entry.Value;
+                }
+                result = copy;
+                return true;
+            }
             if (value is Events.UnityEventBase || type.IsDefined(typeof(SerializableAttribute)))
             {
                 object copy = Activator.CreateInstance(value.GetType(), true);
@@ -201,6 +214,9 @@ namespace UnityEngine
                 EngineLoop.Deactivate(this);
             }
         }
+
+        public static GameObject Find(string name) =>
+            EngineLoop.Objects.FirstOrDefault(go => go && go.activeInHierarchy && go.name == name);
 
         public static GameObject FindWithTag(string tag) =>
             EngineLoop.Objects.FirstOrDefault(go => go && go.activeInHierarchy && go.tag == tag);
