@@ -114,7 +114,7 @@ namespace AlmenaraGames
 
         public void PlayFadeIn(float fadeInTime) => Play();
 
-        public void FadeOut(float fadeOutTime, bool disableObject) => fadeOutAt = playedFor + fadeOutTime;
+        public void FadeOut(float fadeOutTime, bool disableObject) => fadeOutAt = Math.Min(fadeOutAt, playedFor + fadeOutTime);
 
         private void Update()
         {
