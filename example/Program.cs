@@ -1,5 +1,6 @@
 // Plays the engine's part for a person: loads the main scene, runs its frames and turns typed
-// commands into pads, menu buttons and time. Type "help" for the commands.
+// commands into pads, menu buttons and time. Type "help" for the commands. A number given as the
+// argument seeds the random rolls, so that a session can be played again.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -20,10 +21,14 @@ public static class Program
 
     private static readonly string[] ColourNames = { "Red", "Blue", "Green", "Yellow" };
 
-    public static void Main()
+    public static void Main(string[] args)
     {
         bool quit = false;
         Application.quitting += () => quit = true;
+        if (args.Length > 0)
+        {
+            UnityEngine.Random.InitState(int.Parse(args[0]));
+        }
         MainScene.Load();
         EngineLoop.Frame();
         Console.WriteLine(Help);
