@@ -222,6 +222,7 @@ namespace UnityEngine
 
         internal static void Deactivate(GameObject go)
         {
+            Coroutines.RemoveAll(c => c.owner.gameObject == go);
             foreach (Behaviour b in go.components.OfType<Behaviour>().ToList())
             {
                 SetEnabledState(b, false);

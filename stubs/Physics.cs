@@ -57,6 +57,8 @@ namespace UnityEngine
             if (constraints == RigidbodyConstraints.FreezeAll)
             {
                 velocity = Vector3.zero;
+                force = Vector3.zero;
+                return;
             }
             velocity = (velocity + force / mass * dt) * Mathf.Max(0f, 1f - drag * dt);
             force = Vector3.zero;

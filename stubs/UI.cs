@@ -145,10 +145,7 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem)
         {
-            currentInputModule = eventSystem;
         }
-
-        public EventSystem currentInputModule { get; }
     }
 
     public interface ISelectHandler
