@@ -62,7 +62,7 @@ public static class Program
                 EngineLoop.Run(Number(words[1]));
                 return;
             case "join":
-                Console.WriteLine(PlayerInputManager.instance.JoinPlayer() == null ? "No join: joining is off." : "A pad joined.");
+                Console.WriteLine(PlayerInputManager.instance.JoinPlayer() == null ? "No player joined." : "A pad joined.");
                 break;
             case "select":
                 EventSystem.current.SetSelectedGameObject(GameObject.Find(rest) ?? throw new ArgumentException());
