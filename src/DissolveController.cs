@@ -9,6 +9,7 @@ public class DissolveController : MonoBehaviour
     public void SetColor(Color c)
     {
         dissolveGrid.SetColor("_BaseColor", c);
+        SetDissolveAmount(0f);
     }
 
     public void DissolvePlayer(float duration)

@@ -18,7 +18,7 @@ public class Health : MonoBehaviour
 
     public void Damage(int damage)
     {
-        if (hp <= 0)
+        if (hp <= 0 || !GameManager.Instance.isGameRunning)
         {
             return;
         }

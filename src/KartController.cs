@@ -9,6 +9,7 @@ public class KartController : MonoBehaviour
     [SerializeField] private float driftSteering = 1.5f;
     [SerializeField] private Rigidbody sphere;
     [SerializeField] private ParticleSystem[] nitroParticles;
+    [SerializeField] private ParticleSystem[] driftParticles;
 
     private float acceleration;
     private float steer;
@@ -53,7 +54,12 @@ public class KartController : MonoBehaviour
 
     public void SwitchNitroParticles(bool on)
     {
-        foreach (ParticleSystem particles in nitroParticles)
+        SwitchParticles(nitroParticles, on);
+    }
+
+    private static void SwitchParticles(ParticleSystem[] systems, bool on)
+    {
+        foreach (ParticleSystem particles in systems)
         {
             if (on)
             {
@@ -82,6 +88,7 @@ public class KartController : MonoBehaviour
     public void OnDrift(InputAction.CallbackContext ctx)
     {
         IsDrifting = ctx.performed;
+        SwitchParticles(driftParticles, IsDrifting);
     }
 
     [UsedImplicitly]

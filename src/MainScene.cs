@@ -246,7 +246,7 @@ public static class MainScene
         explosion.GetComponent<MeshRenderer>().material = explosionMaterial;
         explosion.SetActive(false);
         Set(bomb.GetComponent<Bomb>(), "maxScale", 1.5f, "durationUntilExplosion", 2f, "explosion", explosion, "explosionDuration", 1f, "explosionMaxScale", 8f,
-            "particles", Particles(bomb.transform, "Particles"), "burningParticles", Particles(bomb.transform, "BurningParticles"));
+            "particles", Particles(bomb.transform, "Particles"), "burningParticles", Particles(bomb.transform, "BurningParticles", true));
         return bomb.transform;
     }
 
@@ -306,8 +306,8 @@ public static class MainScene
         sphere.GetComponent<Rigidbody>().drag = 2f;
         GameObject kart = Node("Kart", root.transform, typeof(KartController));
         MeshRenderer body = Node("Body", kart.transform, typeof(MeshFilter), typeof(MeshRenderer)).GetComponent<MeshRenderer>();
-        ParticleSystem[] drift = { Particles(kart.transform, "DriftParticlesLeft"), Particles(kart.transform, "DriftParticlesRight") };
-        Set(kart.GetComponent<KartController>(), "sphere", sphere.GetComponent<Rigidbody>(), "nitroParticles", new[] { Particles(kart.transform, "NitroParticles") });
+        ParticleSystem[] drift = { Particles(kart.transform, "DriftParticlesLeft", true), Particles(kart.transform, "DriftParticlesRight", true) };
+        Set(kart.GetComponent<KartController>(), "sphere", sphere.GetComponent<Rigidbody>(), "nitroParticles", new[] { Particles(kart.transform, "NitroParticles", true) }, "driftParticles", drift);
         Transform front = Node("ItemFront", kart.transform, new Vector3(0f, 0f, 1.5f)).transform;
         Transform rear = Node("ItemRear", kart.transform, new Vector3(0f, 0f, -1.5f)).transform;
         GameObject barrier = Node("Barrier", kart.transform, typeof(BarrierAnimation));
@@ -369,9 +369,11 @@ public static class MainScene
         return root;
     }
 
-    private static ParticleSystem Particles(Transform parent, string name)
+    private static ParticleSystem Particles(Transform parent, string name, bool loop = false)
     {
-        return Node(name, parent, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        ParticleSystem particles = Node(name, parent, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        particles.loop = loop;
+        return particles;
     }
 
     private static GameObject Node(string name, Transform parent, params Type[] types)

@@ -64,11 +64,7 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = FrameLength * Time.timeScale;
             Time.timeAsDouble += Time.deltaTime;
-            foreach (Behaviour b in Live().Where(b => !b.started))
-            {
-                b.started = true;
-                Call(b, "Start");
-            }
+            StartNew();
             if (Time.timeScale > 0f)
             {
                 foreach (Behaviour b in Live().Where(b => b.started))
@@ -77,6 +73,7 @@ namespace UnityEngine
                 }
                 Physics.Simulate(Time.deltaTime);
             }
+            StartNew();
             foreach (Behaviour b in Live().Where(b => b.started))
             {
                 Call(b, "Update");
@@ -112,6 +109,15 @@ namespace UnityEngine
                 due.ForEach(d => DestroyNow(d.Key));
             }
             Input.pressed.Clear();
+        }
+
+        private static void StartNew()
+        {
+            foreach (Behaviour b in Live().Where(b => !b.started))
+            {
+                b.started = true;
+                Call(b, "Start");
+            }
         }
 
         public static void Reset()

@@ -89,6 +89,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public float duration = 1f;
+        public bool loop;
         private double playedAt = double.NegativeInfinity;
         private bool playing;
 
@@ -117,6 +118,6 @@ namespace UnityEngine
 
         public bool isPlaying => playing && IsAlive();
 
-        public bool IsAlive() => playing && Time.timeAsDouble - playedAt < duration;
+        public bool IsAlive() => playing && (loop || Time.timeAsDouble - playedAt < duration);
     }
 }

@@ -198,7 +198,7 @@ namespace UnityEngine.EventSystems
         // For the example and the tests: the submit button on the selected element.
         public void Submit()
         {
-            if (selected == null)
+            if (selected == null || !selected.activeInHierarchy)
             {
                 return;
             }

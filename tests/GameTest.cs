@@ -87,8 +87,7 @@ public abstract class GameTest : IDisposable
         Vector3 back = player.GetTransform().position;
         player.GetTransform().position = crates.First(c => c.GetComponent<Collider>().enabled && c.transform.localScale.x > 0f).transform.position;
         EngineLoop.Frame();
-        player.GetTransform().position = back;
-        EngineLoop.Frame();
+        player.GetKart().position = player.GetTransform().position = back;
         return Field<System.Collections.Generic.List<Item>>(player.GetComponent<Inventory>(), "items").Last();
     }
 

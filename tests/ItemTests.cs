@@ -67,7 +67,9 @@ public class ItemTests : GameTest
         Assert.True(Field<ParticleSystem[]>(kart, "nitroParticles")[0].isPlaying);
         Fire(red, "UseItem");
         Assert.Single(Items(red));
-        Run(3f);
+        Run(1.5f);
+        Assert.True(Field<ParticleSystem[]>(kart, "nitroParticles")[0].isPlaying);
+        Run(1.5f);
         Assert.Equal(20f, kart.maxAcceleration);
         Assert.False(Field<ParticleSystem[]>(kart, "nitroParticles")[0].isPlaying);
         Fire(red, "UseItem");
@@ -96,6 +98,7 @@ public class ItemTests : GameTest
     public void MissileFliesAtTheLockedOnKart()
     {
         Player[] players = StartRound(2);
+        players[0].GetKart().rotation = Quaternion.Euler(0f, 65f, 0f);
         Run(2f);
         Pick(players[0], "Missile");
         Fire(players[0], "UseItem");

@@ -59,6 +59,8 @@ public class PlayerTests : GameTest
         Assert.True(Vector3.Distance(players[0].GetCamera().transform.position, Find("Main Camera").transform.position) < 0.1f);
         Assert.True(GameManager.Instance.isGameRunning);
         Assert.Null(PlayerInputManager.instance.JoinPlayer());
+        UnityEngine.EventSystems.EventSystem.current.Submit();
+        Assert.Equal(1, Count("GAME STARTED!"));
     }
 
     [Fact]
@@ -80,8 +82,11 @@ public class PlayerTests : GameTest
         Run(0.5f);
         Assert.Equal(45f + 90f * 1.5f * 0.5f, red.GetKart().eulerAngles.y, 0);
         Assert.True(sounds[1].IsPlaying);
+        ParticleSystem[] trails = Field<ParticleSystem[]>(red, "driftParticles");
+        Assert.True(trails.All(t => t.isPlaying));
         input.Fire("Drift", 0f);
         Run(0.5f);
         Assert.False(sounds[1].IsPlaying);
+        Assert.DoesNotContain(trails, t => t.isPlaying);
     }
 }

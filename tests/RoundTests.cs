@@ -27,7 +27,7 @@ public class RoundTests : GameTest
         Player[] players = StartRound(3);
         Run(2f);
         LockOnSystem lockOn = players[0].GetComponent<LockOnSystem>();
-        Assert.Equal(players[1].GetTransform(), lockOn.target);
+        Assert.Same(players[1].GetTransform(), lockOn.target);
         Assert.False(lockOn.marker.gameObject.activeSelf);
         Pick(players[0], "Missile");
         Run(0.1f);
@@ -35,6 +35,9 @@ public class RoundTests : GameTest
         Assert.Contains("[sound] Target", output.ToString());
         Assert.Equal(0, players[0].GetCamera().cullingMask & (1 << 16 | 1 << 17 | 1 << 18));
         Assert.Equal(0, players[1].GetCamera().cullingMask & (1 << 15 | 1 << 17 | 1 << 18));
+        players[0].GetKart().rotation = Quaternion.Euler(0f, 80f, 0f);
+        Run(0.1f);
+        Assert.Same(players[2].GetTransform(), lockOn.target);
     }
 
     [Fact]
@@ -80,7 +83,20 @@ public class RoundTests : GameTest
         Assert.NotNull(Find("MainMenuPanel"));
         Assert.Empty(PlayerManager.Instance.players);
         Assert.True(players[0] == null);
-        Assert.NotNull(Join());
+        Assert.Equal(0f, Join().GetComponent<DissolveController>().dissolveBody.GetFloat("_Dissolve"));
+    }
+
+    [Fact]
+    public void AHitAfterTheRoundIsWonIsIgnored()
+    {
+        Player[] players = StartRound(2);
+        players[0].GetComponent<Health>().Damage(2);
+        players[1].GetComponent<Health>().Damage(2);
+        players[1].GetComponent<Health>().Damage(1);
+        players[0].GetComponent<Health>().Damage(1);
+        Run(2f);
+        Assert.Equal(1, Hp(players[0]));
+        Assert.Equal("Player Red is the apex driver", Find("WinnerText").GetComponent<TextMeshProUGUI>().text);
     }
 
     [Fact]
