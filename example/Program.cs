@@ -62,7 +62,8 @@ public static class Program
                 EngineLoop.Run(Number(words[1]));
                 return;
             case "join":
-                Console.WriteLine(PlayerInputManager.instance.JoinPlayer() == null ? "No player joined." : "A pad joined.");
+                PlayerInput joined = PlayerInputManager.instance.JoinPlayer();
+                Console.WriteLine(joined != null && PlayerManager.Instance.players.Contains(joined.GetComponent<Player>()) ? "Player " + ColourNames[joined.playerIndex] + " joined." : "No player joined.");
                 break;
             case "select":
                 EventSystem.current.SetSelectedGameObject(GameObject.Find(rest) ?? throw new ArgumentException());
@@ -98,7 +99,9 @@ public static class Program
         Console.WriteLine("Screen: " + (Screen.fullScreen ? "fullscreen " : "windowed ") + Screen.width + "x" + Screen.height + ", time " + Time.time.ToString("F2", CultureInfo.InvariantCulture) + " s, time scale " + Time.timeScale);
         Transform canvas = GameObject.Find("Canvas").transform;
         Console.WriteLine("Panels: " + string.Join(", ", canvas.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
-        Console.WriteLine("Selected: " + (EventSystem.current.currentSelectedGameObject?.name ?? "nothing"));
+        GameObject selected = EventSystem.current.currentSelectedGameObject;
+        Console.WriteLine("Selected: " + (selected == null ? "nothing" : selected.name + ", slid to x " + selected.transform.localPosition.x.ToString("F1", CultureInfo.InvariantCulture) +
+            string.Concat(selected.GetComponents<Image>().Select(i => ", colour " + i.color))));
         foreach (Text text in canvas.GetComponentsInChildren<Text>().Where(t => t.transform.localScale.y > 0f))
         {
             Console.WriteLine("Text: " + text.text);
@@ -123,18 +126,20 @@ public static class Program
         {
             Console.WriteLine("Camera " + (camera.GetComponentInParent<Player>() is Player owner ? ColourNames[owner.index] + " " : "") + camera.name + ": " + camera.rect);
         }
-        foreach (Player p in PlayerManager.Instance.players)
+        foreach (Player p in UnityEngine.Object.FindObjectsOfType<Player>().OrderBy(p => p.index))
         {
+            ParticleSystem[] particles = p.GetKart().GetComponentsInChildren<ParticleSystem>();
             MultiAudioSource[] sounds = p.GetKart().GetComponentsInChildren<MultiAudioSource>();
             IList items = (IList)typeof(Inventory).GetField("items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p.GetComponent<Inventory>());
             Transform target = p.GetComponent<LockOnSystem>().target;
             Gamepad pad = p.GetComponent<PlayerInput>().GetDevice<Gamepad>();
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
-                "Player {0}: hp {1}, barrier {2}, items [{3}], at {4}, heading {5:F0}, lock-on {6}, motor volume {7:F4} pitch {8:F2}, drift sound {9}, rumble {10:F2}",
+                "Player {0}: hp {1}, barrier {2}, items [{3}], at {4}, heading {5:F0}, lock-on {6}, motor volume {7:F4} pitch {8:F2}, drift sound {9}, rumble {10:F2}, dissolve {11:F2}, drift trails {12}, nitro flames {13}",
                 ColourNames[p.index], p.GetComponentsInChildren<Image>().Length, p.GetComponent<Health>().hasBarrier ? "on" : "off",
                 string.Join(", ", items.Cast<Item>().Select(i => i.GetType().Name)), p.GetTransform().position, p.GetKart().eulerAngles.y,
                 target == null ? "none" : ColourNames[target.GetComponentInParent<Player>().index], sounds[0].VolumeOverride, sounds[0].PitchOverride,
-                sounds[1].IsPlaying ? "on" : "off", pad.lowFrequency));
+                sounds[1].IsPlaying ? "on" : "off", pad.lowFrequency, p.GetComponent<DissolveController>().dissolveBody.GetFloat("_Dissolve"),
+                particles.Any(s => s.name.StartsWith("Drift") && s.isPlaying) ? "on" : "off", particles.Any(s => s.name.StartsWith("Nitro") && s.isPlaying) ? "on" : "off"));
         }
         foreach (LootCrate crate in GameObject.Find("Arena").GetComponentsInChildren<LootCrate>())
         {
@@ -145,6 +150,10 @@ public static class Program
         foreach (MinimapSymbol symbol in minimap == null ? new MinimapSymbol[0] : minimap.GetComponentsInChildren<MinimapSymbol>())
         {
             Console.WriteLine("  Symbol " + symbol.GetComponent<Image>().color + " at " + symbol.GetComponent<RectTransform>().anchoredPosition + ", turned " + symbol.transform.eulerAngles.z.ToString("F0", CultureInfo.InvariantCulture));
+        }
+        foreach (RotateObject decoration in UnityEngine.Object.FindObjectsOfType<RotateObject>())
+        {
+            Console.WriteLine("Decoration " + decoration.name + ": rotation " + decoration.transform.eulerAngles);
         }
         BillboardTextureSwapper billboard = GameObject.Find("Billboard").GetComponent<BillboardTextureSwapper>();
         Material screen = billboard.GetComponent<MeshRenderer>().sharedMaterials[billboard.matIdx];
