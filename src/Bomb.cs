@@ -96,7 +96,7 @@ public class Bomb : Item
                 {
                     Color col = explosionMat.GetColor("_UnlitColor");
                     col.a -= 1.05f * Time.deltaTime;
-                    Mathf.Clamp(col.a, 0.0f, 1.0f);
+                    col.a = Mathf.Clamp(col.a, 0.0f, 1.0f);
 
                     if (col.a <= 0.0)
                     {

@@ -8,7 +8,7 @@ public class BombExplosionHit : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        Health hp = other.transform.parent.gameObject.GetComponent<Health>();
+        Health hp = other.transform.parent ? other.transform.parent.GetComponent<Health>() : null;
         if (hp != null)
         {
             if (!hit.Contains(hp.gameObject))

@@ -263,6 +263,7 @@ public static class MainScene
         Set(collider.GetComponent<MissileHit>(), "explosion", Node("Explosion", collider.transform, typeof(VisualEffect)).GetComponent<VisualEffect>(), "trail", trail,
             "rb", collider.GetComponent<Rigidbody>(), "trigger", collider.GetComponent<SphereCollider>(), "mesh", mesh.GetComponent<MeshRenderer>());
         Missile item = missile.GetComponent<Missile>();
+        Set(item, "impulseMultiplier", 100f);
         item.collider = collider.transform;
         item.mesh = mesh.transform;
         return missile.transform;

@@ -49,10 +49,10 @@ public class Missile : Item
         if (target != Vector3.zero)
         {
             Vector3 dir = target - transform.position;
-            collider.GetComponent<Rigidbody>().AddForce(dir.normalized * 100, ForceMode.Impulse);
+            collider.GetComponent<Rigidbody>().AddForce(dir.normalized * impulseMultiplier, ForceMode.Impulse);
         }
         else
-            collider.GetComponent<Rigidbody>().AddForce(new Vector3(kart.forward.x, kart.forward.y, kart.forward.z) * 100, ForceMode.Impulse);
+            collider.GetComponent<Rigidbody>().AddForce(new Vector3(kart.forward.x, kart.forward.y, kart.forward.z) * impulseMultiplier, ForceMode.Impulse);
         isActivated = true;
         Destroy(gameObject, 6);
     }

@@ -38,7 +38,7 @@ public class MissileHit : MonoBehaviour
         {
             MultiAudioManager.PlayAudioObjectByIdentifier("MissileHit", transform);
 
-            Health hp = other.transform.parent.gameObject.GetComponent<Health>();
+            Health hp = other.transform.parent ? other.transform.parent.GetComponent<Health>() : null;
             if (hp != null)
             {
                 hp.Damage(1);               

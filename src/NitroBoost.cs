@@ -40,7 +40,7 @@ public class NitroBoost : Item
 
     private void Deactivate()
     {
-        if(kartController != null)
+        if(kartController != null && isActivated)
         {            
             kartController.SwitchNitroParticles(false);
             kartController.MultiplyAcceleration(1.0f/speedMultiplier);

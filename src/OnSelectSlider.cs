@@ -33,10 +33,10 @@ public class OnSelectSlider : MonoBehaviour, ISelectHandler, IDeselectHandler
             transform.DOLocalMoveX(originX + 10, 0.1f, false);
         }
         
+        MultiAudioManager.PlayAudioObjectByIdentifier("UIButton", transform);
         foreach (Image image in images)
         {
             image.color = selectedColor;
-            MultiAudioManager.PlayAudioObjectByIdentifier("UIButton", transform);
         }
     }
 

@@ -24,7 +24,7 @@ public class RoombaHit : MonoBehaviour
 
 	private void OnTriggerEnter(Collider other)
     {
-        Health hp = other.transform.parent.gameObject.GetComponent<Health>();
+        Health hp = other.transform.parent ? other.transform.parent.GetComponent<Health>() : null;
         if (hp)
         {
             hp.Damage(1);

@@ -13,14 +13,14 @@ public class SetVolume : MonoBehaviour
     {
         // The mixer takes decibels, so the 0–1 value becomes 20·log10(v). So 1 gives 0 dB, 0.5
         // about -6 dB, and 0.1 gives -20 dB.
-        mixer.SetFloat("VolumeMaster", Mathf.Log10(PlayerPrefs.GetFloat("VolumeMaster"))*20);
-        mixer.SetFloat("VolumeBGM", Mathf.Log10(PlayerPrefs.GetFloat("VolumeBGM"))*20);
-        mixer.SetFloat("VolumeSE", Mathf.Log10(PlayerPrefs.GetFloat("VolumeSE"))*20);
+        mixer.SetFloat("VolumeMaster", Mathf.Log10(PlayerPrefs.GetFloat("VolumeMaster", 1f))*20);
+        mixer.SetFloat("VolumeBGM", Mathf.Log10(PlayerPrefs.GetFloat("VolumeBGM", 1f))*20);
+        mixer.SetFloat("VolumeSE", Mathf.Log10(PlayerPrefs.GetFloat("VolumeSE", 1f))*20);
 
         // normalizedValue maps 0–1 onto the slider's own min–max range.
-        MasterSlider.normalizedValue = PlayerPrefs.GetFloat("VolumeMaster");
-        BGMSlider.normalizedValue = PlayerPrefs.GetFloat("VolumeBGM");
-        SESlider.normalizedValue = PlayerPrefs.GetFloat("VolumeSE");
+        MasterSlider.normalizedValue = PlayerPrefs.GetFloat("VolumeMaster", 1f);
+        BGMSlider.normalizedValue = PlayerPrefs.GetFloat("VolumeBGM", 1f);
+        SESlider.normalizedValue = PlayerPrefs.GetFloat("VolumeSE", 1f);
     }
 
     public void SetMasterVolume(float sliderValue)

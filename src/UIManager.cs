@@ -88,9 +88,9 @@ public class UIManager : MonoBehaviour
 
         }
 
-        mixer.SetFloat("VolumeMaster", Mathf.Log10(PlayerPrefs.GetFloat("VolumeMaster")) * 20);
-        mixer.SetFloat("VolumeBGM", Mathf.Log10(PlayerPrefs.GetFloat("VolumeBGM")) * 20);
-        mixer.SetFloat("VolumeSE", Mathf.Log10(PlayerPrefs.GetFloat("VolumeSE")) * 20);
+        mixer.SetFloat("VolumeMaster", Mathf.Log10(PlayerPrefs.GetFloat("VolumeMaster", 1f)) * 20);
+        mixer.SetFloat("VolumeBGM", Mathf.Log10(PlayerPrefs.GetFloat("VolumeBGM", 1f)) * 20);
+        mixer.SetFloat("VolumeSE", Mathf.Log10(PlayerPrefs.GetFloat("VolumeSE", 1f)) * 20);
 
         if (PlayerPrefs.GetInt("DoRumble") == 0)
         {

@@ -138,4 +138,21 @@ public class ItemTests : GameTest
         Assert.Equal(3, Count("[sound] RoombaBounce"));
         Assert.True(roomba == null);
     }
+
+    [Fact]
+    public void MissileAndRoombaMeetADroppedBomb()
+    {
+        Player red = StartRound(2)[0];
+        Run(2f);
+        Pick(red, "Bomb");
+        Fire(red, "UseItem");
+        red.GetKart().rotation = Quaternion.Euler(0f, 225f, 0f);
+        Pick(red, "Missile");
+        Fire(red, "UseItem");
+        Pick(red, "Roomba");
+        Fire(red, "UseItem");
+        Run(3f);
+        Assert.Equal(1, Count("[sound] MissileHit"));
+        Assert.DoesNotContain("Exception", output.ToString());
+    }
 }

@@ -57,7 +57,10 @@ public class MenuTests : GameTest
     public void SettingsAreSavedAndRestoredAtTheNextStart()
     {
         Run(3.1f);
+        Assert.True(UIManager.Instance.mixer.GetFloat("VolumeMaster", out float db));
+        Assert.Equal(0f, db);
         Press("Options");
+        Assert.Equal(1f, Find("Music").GetComponent<Slider>().normalizedValue);
         Press("Fullscreen");
         Find("Resolution").GetComponent<Dropdown>().value = 1;
         Find("Master").GetComponent<Slider>().value = 0.5f;
@@ -70,7 +73,7 @@ public class MenuTests : GameTest
         Load();
         Assert.True(Screen.fullScreen);
         Assert.Equal((1600, 900), (Screen.width, Screen.height));
-        Assert.True(UIManager.Instance.mixer.GetFloat("VolumeMaster", out float db));
+        Assert.True(UIManager.Instance.mixer.GetFloat("VolumeMaster", out db));
         Assert.Equal(-6.02f, db, 2);
         Assert.True(RumbleManager.doRumble);
         Run(3.1f);
