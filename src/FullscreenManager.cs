@@ -10,8 +10,8 @@ public class FullscreenManager : MonoBehaviour
     private void Start()
     {
         // A missing key reads as 0, so the game starts windowed.
-        fullScreen = PlayerPrefs.GetInt("Fullscreen") != 0 ? true : false;
-        toggle.isOn = PlayerPrefs.GetInt("Fullscreen") != 0 ? true : false;
+        fullScreen = PlayerPrefs.GetInt("Fullscreen") != 0;
+        toggle.isOn = PlayerPrefs.GetInt("Fullscreen") != 0;
 
         // The mode is only assigned when it differs, which avoids a needless mode switch.
         if (Screen.fullScreen != fullScreen)
@@ -30,6 +30,6 @@ public class FullscreenManager : MonoBehaviour
         }
 
         // Saved as 1 or 0, matching how Start reads it.
-        PlayerPrefs.SetInt("Fullscreen", state == true ? 1 : 0);
+        PlayerPrefs.SetInt("Fullscreen", state ? 1 : 0);
     }
 }

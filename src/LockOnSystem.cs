@@ -20,7 +20,7 @@ public class LockOnSystem : MonoBehaviour
 
     void Start()
     {
-        playerIndex = GetComponent<UnityEngine.InputSystem.PlayerInput>().playerIndex;
+        playerIndex = GetComponent<PlayerInput>().playerIndex;
         AdjustCullingMask();
         startScale = marker.localScale;
     }
@@ -45,7 +45,7 @@ public class LockOnSystem : MonoBehaviour
         else
             marker.localScale += new Vector3(scaling * Time.deltaTime, scaling * Time.deltaTime, scaling * Time.deltaTime);
         if (cam != null)
-            marker.parent.LookAt(new Vector3(cam.transform.position.x, cam.transform.position.y, cam.transform.position.z));
+            marker.parent.LookAt(cam.transform.position);
         if (marker.localScale.x > startScale.x * (1.0f + percentScaleMax) && scaling > 0.0f)            
             scaling *= -1;
         

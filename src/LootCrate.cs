@@ -127,7 +127,7 @@ public class LootCrate : MonoBehaviour
             item.gameObject.layer = coll.gameObject.layer;
 
             item.kart = coll.transform.parent.GetComponent<Player>().GetKart();
-            coll.transform.parent.GetComponent<Inventory>().Add(item.GetComponent<Item>());
+            coll.transform.parent.GetComponent<Inventory>().Add(item);
 
             foreach (MeshRenderer m in GetComponentsInChildren<MeshRenderer>())
             {

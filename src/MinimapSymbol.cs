@@ -11,7 +11,7 @@ public class MinimapSymbol : MonoBehaviour{
 
   private void Update()
   {
-    if ((Object) this.linkedGameObject != (Object) null)
+    if (this.linkedGameObject != null)
     {
       // Distance along one axis is the absolute difference, so the sign of the offset from
       // markerTopLeft2D is lost.
@@ -23,7 +23,7 @@ public class MinimapSymbol : MonoBehaviour{
       float mapX = normalizedX * this.minimap.minimapRect.rect.width;
       float mapY = normalizedZ * this.minimap.minimapRect.rect.height;
       // Y is subtracted from the panel height so that distance from the top edge counts downward.
-      this.rectTransform.anchoredPosition = (Vector2) new Vector3(mapX, this.minimap.minimapRect.rect.height - mapY, 0.0f);
+      this.rectTransform.anchoredPosition = new Vector2(mapX, this.minimap.minimapRect.rect.height - mapY);
       Vector3 eulerAngles = this.linkedGameObject.transform.eulerAngles;
       float heading = eulerAngles.y;
       eulerAngles.y = 180f;

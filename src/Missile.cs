@@ -52,7 +52,7 @@ public class Missile : Item
             collider.GetComponent<Rigidbody>().AddForce(dir.normalized * impulseMultiplier, ForceMode.Impulse);
         }
         else
-            collider.GetComponent<Rigidbody>().AddForce(new Vector3(kart.forward.x, kart.forward.y, kart.forward.z) * impulseMultiplier, ForceMode.Impulse);
+            collider.GetComponent<Rigidbody>().AddForce(kart.forward * impulseMultiplier, ForceMode.Impulse);
         isActivated = true;
         Destroy(gameObject, 6);
     }

@@ -64,7 +64,7 @@ public class Roomba : Item
         hitBox.gameObject.SetActive(true);
         mesh.gameObject.SetActive(true);
         rbCarrier.gameObject.SetActive(true);
-        rb.AddForce(new Vector3(kart.forward.x, kart.forward.y, kart.forward.z) * forceMultiplier, ForceMode.Impulse);
+        rb.AddForce(kart.forward * forceMultiplier, ForceMode.Impulse);
     }
     
     public override MeshFilter GetMeshFilter()

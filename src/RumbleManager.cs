@@ -13,11 +13,11 @@ public class RumbleManager : MonoBehaviour
     private void Start()
     {
         // A missing key reads as 0, so rumble starts off.
-        doRumble = PlayerPrefs.GetInt("DoRumble") != 0 ? true : false;
+        doRumble = PlayerPrefs.GetInt("DoRumble") != 0;
 
         if (toggle)
         {
-            toggle.isOn = PlayerPrefs.GetInt("DoRumble") != 0 ? true : false;
+            toggle.isOn = PlayerPrefs.GetInt("DoRumble") != 0;
         }
     }
 
@@ -25,6 +25,6 @@ public class RumbleManager : MonoBehaviour
     {
         doRumble = state;
 
-        PlayerPrefs.SetInt("DoRumble", state == true ? 1 : 0);
+        PlayerPrefs.SetInt("DoRumble", state ? 1 : 0);
     }
 }

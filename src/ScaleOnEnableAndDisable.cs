@@ -85,8 +85,7 @@ public class ScaleOnEnableAndDisable : MonoBehaviour
                     // per axis, and speed 2 takes 0.5 s.
                     currScale.y += speed * Time.deltaTime * originalYScale;
                     // The clamp stops an overshoot past the original size on a long frame.
-                    float clamp = Mathf.Clamp(currScale.y, 0, originalYScale);
-                    currScale.y = clamp;
+                    currScale.y = Mathf.Clamp(currScale.y, 0, originalYScale);
                     transform.localScale = currScale;
                 }
                 else if (transform.localScale.x < originalXScale && scaleXToo)
@@ -94,8 +93,7 @@ public class ScaleOnEnableAndDisable : MonoBehaviour
                     Vector3 currScale = transform.localScale;
 
                     currScale.x += speed * Time.deltaTime * originalXScale;
-                    float clamp = Mathf.Clamp(currScale.x, 0, originalXScale);
-                    currScale.x = clamp;
+                    currScale.x = Mathf.Clamp(currScale.x, 0, originalXScale);
                     transform.localScale = currScale;
                 }
                 else
@@ -110,16 +108,14 @@ public class ScaleOnEnableAndDisable : MonoBehaviour
                 {
                     Vector3 currScale = transform.localScale;
                     currScale.y -= speed * Time.deltaTime * originalYScale;
-                    float clamp = Mathf.Clamp(currScale.y, 0, originalYScale);
-                    currScale.y = clamp;
+                    currScale.y = Mathf.Clamp(currScale.y, 0, originalYScale);
                     transform.localScale = currScale;
                 }
                 else if (transform.localScale.x > 0 && scaleXToo == true)
                 {
                     Vector3 currScale = transform.localScale;
                     currScale.x -= speed * Time.deltaTime * originalXScale;
-                    float clamp = Mathf.Clamp(currScale.x, 0, originalXScale);
-                    currScale.x = clamp;
+                    currScale.x = Mathf.Clamp(currScale.x, 0, originalXScale);
                     transform.localScale = currScale;
                 }
                 else

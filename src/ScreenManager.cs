@@ -263,9 +263,9 @@ public class ScreenManager : MonoBehaviour
         mainCam.enabled = true;
 
         Vector3 camPosOri = p1.GetCamera().transform.position;
-        Vector3 camPosDest = p1.GetComponent<Player>().camRig.transform.GetChild(4).position;
+        Vector3 camPosDest = p1.camRig.transform.GetChild(4).position;
         Quaternion camRotOri = p1.GetCamera().transform.rotation;
-        Quaternion camRotDest = p1.GetComponent<Player>().camRig.transform.GetChild(4).rotation;
+        Quaternion camRotDest = p1.camRig.transform.GetChild(4).rotation;
 
         //Je nachdem in welche Richtung die Kamera am Ende guckt muss der Kart anders gestoppt werden
         //Vorzeitiges Stoppen des Karts um die Kamera nicht zu ruckelig zu machen
