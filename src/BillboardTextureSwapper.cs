@@ -65,30 +65,30 @@ public class BillboardTextureSwapper : MonoBehaviour
                     break;
             }
 
-            float stepsetx = Math.Sign(currentTextureState.x - transition.x) * transitionStep;
-            float stepsety = Math.Sign(currentTextureState.y - transition.y) * transitionStep;
+            float stepX = Math.Sign(currentTextureState.x - transition.x) * transitionStep;
+            float stepY = Math.Sign(currentTextureState.y - transition.y) * transitionStep;
 
-            transition.x += stepsetx;
+            transition.x += stepX;
             transition.x = Mathf.Clamp(transition.x, 0.0f, 1.0f);
-            transition.y += stepsety;
+            transition.y += stepY;
             transition.y = Mathf.Clamp(transition.y, 0.0f, 1.0f);
 
-            if (stepsetx > 0f)
+            if (stepX > 0f)
             {
                 rend.materials[matIdx].SetVector("_transition", transition);
             }
 
-            else if (stepsetx < 0f)
+            else if (stepX < 0f)
             {
                 rend.materials[matIdx].SetVector("_transition", transition);
             }
 
-            else if (stepsety > 0f)
+            else if (stepY > 0f)
             {
                 rend.materials[matIdx].SetVector("_transition", transition);
             }
 
-            else if (stepsety < 0f)
+            else if (stepY < 0f)
             {
                 rend.materials[matIdx].SetVector("_transition", transition);
             }

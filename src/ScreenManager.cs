@@ -250,8 +250,8 @@ public class ScreenManager : MonoBehaviour
 
         float currentTime = 0f;
 
-        Player p1 = PlayerManager.Instance.players.Find(player => player.index == playerIdx);
-        Camera pCam = p1.GetCamera();
+        Player winner = PlayerManager.Instance.players.Find(player => player.index == playerIdx);
+        Camera pCam = winner.GetCamera();
 
         Rect winRect = pCam.rect;
         Vector4 winRectScale = new Vector4(winRect.x, winRect.y, winRect.width, winRect.height);
@@ -262,14 +262,14 @@ public class ScreenManager : MonoBehaviour
         mainCam.rect = pCam.rect;
         mainCam.enabled = true;
 
-        Vector3 camPosOri = p1.GetCamera().transform.position;
-        Vector3 camPosDest = p1.camRig.transform.GetChild(4).position;
-        Quaternion camRotOri = p1.GetCamera().transform.rotation;
-        Quaternion camRotDest = p1.camRig.transform.GetChild(4).rotation;
+        Vector3 camPosOri = winner.GetCamera().transform.position;
+        Vector3 camPosDest = winner.camRig.transform.GetChild(4).position;
+        Quaternion camRotOri = winner.GetCamera().transform.rotation;
+        Quaternion camRotDest = winner.camRig.transform.GetChild(4).rotation;
 
         //Je nachdem in welche Richtung die Kamera am Ende guckt muss der Kart anders gestoppt werden
         //Vorzeitiges Stoppen des Karts um die Kamera nicht zu ruckelig zu machen
-        p1.GetTransform().GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
+        winner.GetTransform().GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
 
         do
         {
