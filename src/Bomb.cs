@@ -116,14 +116,10 @@ public class Bomb : Item
 
     public override void Activate(Transform kart)
     {
-        {
-            coll.enabled = true;
-            mesh.enabled = true;
-            transform.position = kart.parent.GetComponent<Player>().GetItemSpawnTrans(ItemTransforms.Rear).position;
-            isActivated = true;
-        }
-
-
+        coll.enabled = true;
+        mesh.enabled = true;
+        transform.position = kart.parent.GetComponent<Player>().GetItemSpawnTrans(ItemTransforms.Rear).position;
+        isActivated = true;
     }
 
     public override MeshFilter GetMeshFilter()
